@@ -1,0 +1,20 @@
+using System;
+using System.IO;
+using System.Web;
+using System.Web.Http;
+
+namespace DrareVik.jobseeker.Controllers
+{
+    public class FileUploadController : ApiController
+    {
+         [HttpPostAttribute]
+        public String uploadFiles()
+        {
+            HttpFileCollection httpRequest = HttpContext.Current.Request.Files;
+            HttpPostedFile f = httpRequest[0];
+            string fielName = "~/upload/" + Path.GetFileName(httpRequest.AllKeys[0]);
+            f.SaveAs(HttpContext.Current.Server.MapPath(fielName));
+            return "Successfully Updated";
+        }
+    }
+}
