@@ -1,5 +1,5 @@
 using Dapper;
-using LanriTo_BLL.Dapper;
+using EmploymentExpress_BLL.Dapper;
 using Npgsql;
 using System;
 using System.Configuration;
@@ -202,12 +202,9 @@ namespace DrareVik
                                         mm.Body = message;
                                         mm.IsBodyHtml = true;
                                         SmtpClient smtp = new SmtpClient();
-                                        smtp.Host = "smtpout.secureserver.net";
                                         smtp.EnableSsl = false;
                                         NetworkCredential NetworkCred = new NetworkCredential("info@sender.example", "SMTP_PASSWORD_PLACEHOLDER");
-                                        smtp.UseDefaultCredentials = true;
                                         smtp.Credentials = NetworkCred;
-                                        smtp.Port = 80;
                                         smtp.Send(mm);
                                     }
                                 }

@@ -1,5 +1,5 @@
 using Dapper;
-using LanriTo_BLL.Dapper;
+using EmploymentExpress_BLL.Dapper;
 using Npgsql;
 using System;
 using System.Configuration;

@@ -94,14 +94,11 @@ namespace DrareVik.Admin.admin
                     mm.Body = body;
                     mm.IsBodyHtml = true;
                     System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
-                    smtp.Host = "smtpout.secureserver.net";
                     smtp.EnableSsl = false;
                     System.Net.NetworkCredential NetworkCred = new System.Net.NetworkCredential();
                     NetworkCred.UserName = "info@courses.example";
                     NetworkCred.Password = "SMTP_PASSWORD_PLACEHOLDER";
-                    smtp.UseDefaultCredentials = true;
                     smtp.Credentials = NetworkCred;
-                    smtp.Port = 80;
                     smtp.Send(mm);
 
                 }
@@ -131,14 +128,11 @@ namespace DrareVik.Admin.admin
                     mm.Body = body;
                     mm.IsBodyHtml = true;
                     System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
-                    smtp.Host = "smtpout.secureserver.net";
                     smtp.EnableSsl = false;
                     System.Net.NetworkCredential NetworkCred = new System.Net.NetworkCredential();
                     NetworkCred.UserName = "info@courses.example";
                     NetworkCred.Password = "SMTP_PASSWORD_PLACEHOLDER";
-                    smtp.UseDefaultCredentials = true;
                     smtp.Credentials = NetworkCred;
-                    smtp.Port = 80;
                     smtp.Send(mm);
 
                 }
