@@ -146,7 +146,7 @@ namespace DrareVik
                                     p = audit.ToString()
                                 });
 
-                                Response.Redirect("jobseeker/profile.html");
+                                Response.Redirect("jobseeker/profile.html", false);
                                 flag = false;
                             }
                             catch { }

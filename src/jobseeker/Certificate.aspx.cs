@@ -36,7 +36,7 @@ namespace DrareVik.jobseeker
                 string do_on = (Convert.ToDateTime(dt).ToString("dd/MM/yyyy"));
 
                 if (output.score1 == null)
-                { Response.Redirect("cyber_security_basic.html"); }
+                { Response.Redirect("cyber_security_basic.html", false); }
                 else if (Convert.ToInt32(output.score1) >= 50)
                 {
                     WebReport1.Report.Load(Server.MapPath("Report/certi.frx"));
@@ -50,7 +50,7 @@ namespace DrareVik.jobseeker
                     WebReport1.ExportPdf();
 
                 }
-                else { Response.Redirect("cyber_security_basic.html"); }
+                else { Response.Redirect("cyber_security_basic.html", false); }
             }
             catch
             {

@@ -1,0 +1,68 @@
+using System.Net;
+using System.Text.Json;
+
+namespace DrareVik.Tests;
+
+public class AdminTests
+{
+    const string UserData = "Admin/admin/userdata.aspx/";
+
+    // The admin that the schema seeds, with the password that the README gives.
+    static HttpResponseMessage LogIn(Site site, string user, string password) =>
+        site.PostBack("Admin/admin/login.aspx", ("username", user), ("password", password), ("login_btn", "Log in"));
+
+    [Fact]
+    public void Admin_log_in_stores_a_session_and_redirects()
+    {
+        var site = new Site();
+
+        var response = LogIn(site, "admin", "Admin@2026");
+
+        Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+        Assert.Equal("/Admin/admin/userprofile.html", response.Headers.Location!.OriginalString);
+        Assert.NotNull(Db.Query<string>("select session_token from admin_table where username='admin'").Single());
+        Assert.Equal(1, site.Call(UserData + "admin_profile", new { }).GetProperty("id").GetInt32());
+        site.Call(UserData + "logout", new { });
+        Assert.Equal(0, site.Call(UserData + "admin_profile", new { }).GetProperty("id").GetInt32());
+    }
+
+    [Fact]
+    public void Admin_log_in_alerts_a_wrong_password_or_user()
+    {
+        Assert.Contains("alert('Enter correct Password!')", Site.Body(LogIn(new Site(), "admin", "wrong")));
+        Assert.Contains("alert('Enter correct Username!')", Site.Body(LogIn(new Site(), "nobody", "Admin@2026")));
+    }
+
+    [Fact]
+    public void User_data_answers_the_jobseekers_their_rows_and_the_login_audit()
+    {
+        var user = Jobseeker.SignUp("anil mehta");
+        user.LogIn();
+        var admin = new Site();
+        var id = new { user_id = user.Id.ToString() };
+
+        var listed = admin.Call(UserData + "UserDetails", new { }).EnumerateArray().Single(u => u.GetProperty("email").GetString() == user.Email);
+
+        Assert.Equal("Mumbai University", listed.GetProperty("college_name").GetString());
+        Assert.Equal(user.Id.ToString(), listed.GetProperty("id").GetString());
+        Assert.Equal("anil mehta", admin.Call(UserData + "UserInfo", id).GetProperty("fullname").GetString());
+        Assert.Equal("B.Sc", admin.Call(UserData + "Education", id)[0].GetProperty("qualification").GetString());
+        Assert.Equal("Tester", admin.Call(UserData + "WorkExperience", id)[0].GetProperty("disignation").GetString());
+        Assert.Contains(admin.Call(UserData + "Get_Token", new { }).EnumerateArray(), t => t.GetProperty("email").GetString() == user.Email);
+    }
+
+    [Fact]
+    public void Messages_are_saved_from_admin_and_listed_in_order()
+    {
+        var to = Guid.NewGuid().ToString("N") + "@example.com";
+        var admin = new Site();
+
+        admin.Call("Admin/admin/message_c.aspx/save_message", new { message = "first", user_name = to });
+        admin.Call("Admin/admin/message_c.aspx/save_message", new { message = "second", user_name = to });
+
+        var mine = admin.Call("Admin/admin/message_c.aspx/get_all_chat", new { }).EnumerateArray().Where(m => m.GetProperty("msg_to").GetString() == to);
+        Assert.Equal(new[] { "first", "second" }, mine.Select(m => m.GetProperty("message").GetString()));
+        Assert.All(mine, m => Assert.Equal("admin", m.GetProperty("msg_from").GetString()));
+        Assert.Contains(admin.Call("Admin/admin/message_c.aspx/get_users", new { }).EnumerateArray(), u => u.GetProperty("msg_from").GetString() == "admin");
+    }
+}
