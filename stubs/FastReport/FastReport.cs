@@ -3,7 +3,6 @@
 // into the [parameter] places of its texts, and the web control shows those texts as HTML.
 // There is no PDF engine behind ExportPdf.
 using System.Collections.Generic;
-using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -16,12 +15,11 @@ namespace FastReport
         private XDocument template;
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
-        public List<string> PreparedTexts { get; } = new List<string>();
+        internal List<string> PreparedTexts { get; } = new List<string>();
 
         public void Load(string fileName)
         {
             template = XDocument.Load(fileName);
-            PreparedTexts.Clear();
         }
 
         public void SetParameterValue(string complexName, object value)
