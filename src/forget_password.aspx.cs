@@ -76,6 +76,7 @@ namespace DrareVik
                     p = login.encrypt(finalString),
                     e = username.Text
                 });
+                if (add == 0) { Response.Write("<script>alert('Enter correct Username!');</script>"); return; }
 
 
                 var query1 = "select * from personal_data where email=@e";

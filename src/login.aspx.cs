@@ -149,7 +149,7 @@ namespace DrareVik
                                 Response.Redirect("jobseeker/profile.html", false);
                                 flag = false;
                             }
-                            catch { }
+                            catch { throw; }
                         }
                     }
                     else
@@ -208,7 +208,7 @@ namespace DrareVik
                                         smtp.Send(mm);
                                     }
                                 }
-                                catch { }
+                                catch { ClientScript.RegisterStartupScript(this.GetType(), "myalert", "alert('Your account is blocked due to multiple wrong attempt, the mail with your password could not be sent');", true); }
                             }
                         }
 

@@ -76,6 +76,7 @@ namespace DrareVik
 
                 var query1 = "select id from personal_data where email=@em";
                 var id = connection.Query<registerP>(query1, new { em = email }).Single();
+                HttpContext.Current.Session["signed_up"] = id.id;
 
                 return id.id;                 
             }
@@ -87,6 +88,7 @@ namespace DrareVik
             using (NpgsqlConnection connection = new NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 int usr = System.Convert.ToInt32(user);
+                if (!Equals(HttpContext.Current.Session["signed_up"], usr)) { return "error"; }
                 decimal py = System.Convert.ToDecimal(pyear);
                 decimal sc = System.Convert.ToDecimal(score);
                 connection.Open();
@@ -111,6 +113,7 @@ namespace DrareVik
             using (NpgsqlConnection connection = new NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 int usr = System.Convert.ToInt32(user);
+                if (!Equals(HttpContext.Current.Session["signed_up"], usr)) { return "error"; }
                 decimal cont = 0;
                 if (contact != "") { cont = System.Convert.ToDecimal(contact); }
                 connection.Open();
@@ -140,6 +143,7 @@ namespace DrareVik
                 try
                 {
                     int usr = System.Convert.ToInt32(user);
+                    if (!Equals(HttpContext.Current.Session["signed_up"], usr)) { return "error"; }
                     string[] cat1 = catagory1.Split(',');
                     string[] dom = domain.Split(',');
                     string[] sk = skills.Split(',');

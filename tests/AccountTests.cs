@@ -11,6 +11,7 @@ public class AccountTests
         var user = Jobseeker.SignUp();
 
         Assert.True(user.Id > 0);
+        Assert.Equal("error", new Site().Call("signup.aspx/sign_job_loc", new { catagory1 = "Goa", domain = "Law", skills = "Go", user = user.Id.ToString() }).GetString());
         var stored = Db.Query<(string, string, string[], string[], string[])>("select fullname, password, job_a, domain, skill from personal_data where id=@Id", user).Single();
         Assert.Equal("ravi kumar", stored.Item1);
         Assert.NotEqual(user.Password, stored.Item2);
@@ -58,6 +59,17 @@ public class AccountTests
     }
 
     [Fact]
+    public void Block_alert_tells_when_the_new_password_could_not_be_mailed()
+    {
+        var user = Jobseeker.SignUp(name: "");
+        var site = new Site();
+        site.LogIn(user.Email, "wrong");
+        site.LogIn(user.Email, "wrong");
+
+        Assert.Contains("the mail with your password could not be sent", Site.Body(site.LogIn(user.Email, "wrong")));
+    }
+
+    [Fact]
     public void Log_in_with_an_unknown_email_alerts()
     {
         Assert.Contains("alert('Enter correct Username!')", Site.Body(new Site().LogIn("nobody@example.com", "x")));
@@ -76,6 +88,7 @@ public class AccountTests
         Assert.NotEqual(mailed, Db.Query<string>("select password from personal_data where id=@Id", user).Single());
         Assert.Equal(HttpStatusCode.Found, new Site().LogIn(user.Email, mailed).StatusCode);
         Assert.Equal(HttpStatusCode.OK, new Site().LogIn(user.Email, user.Password).StatusCode);
+        Assert.Contains("alert('Enter correct Username!')", Site.Body(new Site().PostBack("forget_password.aspx", ("username", "nobody@example.com"), ("login_btn", "Send"))));
     }
 
     [Fact]

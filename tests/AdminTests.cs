@@ -7,16 +7,12 @@ public class AdminTests
 {
     const string UserData = "Admin/admin/userdata.aspx/";
 
-    // The admin that the schema seeds, with the password that the README gives.
-    static HttpResponseMessage LogIn(Site site, string user, string password) =>
-        site.PostBack("Admin/admin/login.aspx", ("username", user), ("password", password), ("login_btn", "Log in"));
-
     [Fact]
     public void Admin_log_in_stores_a_session_and_redirects()
     {
         var site = new Site();
 
-        var response = LogIn(site, "admin", "Admin@2026");
+        var response = site.AdminLogIn("admin", "Admin@2026");
 
         Assert.Equal(HttpStatusCode.Found, response.StatusCode);
         Assert.Equal("/Admin/admin/userprofile.html", response.Headers.Location!.OriginalString);
@@ -29,8 +25,8 @@ public class AdminTests
     [Fact]
     public void Admin_log_in_alerts_a_wrong_password_or_user()
     {
-        Assert.Contains("alert('Enter correct Password!')", Site.Body(LogIn(new Site(), "admin", "wrong")));
-        Assert.Contains("alert('Enter correct Username!')", Site.Body(LogIn(new Site(), "nobody", "Admin@2026")));
+        Assert.Contains("alert('Enter correct Password!')", Site.Body(new Site().AdminLogIn("admin", "wrong")));
+        Assert.Contains("alert('Enter correct Username!')", Site.Body(new Site().AdminLogIn("nobody", "Admin@2026")));
     }
 
     [Fact]
@@ -38,12 +34,16 @@ public class AdminTests
     {
         var user = Jobseeker.SignUp("anil mehta");
         user.LogIn();
-        var admin = new Site();
+        var admin = Site.Admin();
         var id = new { user_id = user.Id.ToString() };
+        var unfinished = Guid.NewGuid().ToString("N") + "@example.com";
+        new Site().Call("signup.aspx/sign_personal", new { fullname = "left early", email = unfinished, phone = "1", password = "x", address = "x", gender = "x", dob = "2000-01-01", refer_by = "x" });
+        Assert.Equal(HttpStatusCode.InternalServerError, new Site().Post(UserData + "UserInfo", id).StatusCode);
 
         var listed = admin.Call(UserData + "UserDetails", new { }).EnumerateArray().Single(u => u.GetProperty("email").GetString() == user.Email);
 
         Assert.Equal("Mumbai University", listed.GetProperty("college_name").GetString());
+        Assert.Contains(admin.Call(UserData + "UserDetails", new { }).EnumerateArray(), u => u.GetProperty("email").GetString() == unfinished);
         Assert.Equal(user.Id.ToString(), listed.GetProperty("id").GetString());
         Assert.Equal("anil mehta", admin.Call(UserData + "UserInfo", id).GetProperty("fullname").GetString());
         Assert.Equal("B.Sc", admin.Call(UserData + "Education", id)[0].GetProperty("qualification").GetString());
@@ -55,7 +55,9 @@ public class AdminTests
     public void Messages_are_saved_from_admin_and_listed_in_order()
     {
         var to = Guid.NewGuid().ToString("N") + "@example.com";
-        var admin = new Site();
+        var admin = Site.Admin();
+        Assert.Equal(HttpStatusCode.InternalServerError, new Site().Post("Admin/admin/message_c.aspx/save_message", new { message = "not admin", user_name = to }).StatusCode);
+        Assert.Equal(HttpStatusCode.InternalServerError, new Site().Post("Admin/admin/message_c.aspx/get_all_chat", new { }).StatusCode);
 
         admin.Call("Admin/admin/message_c.aspx/save_message", new { message = "first", user_name = to });
         admin.Call("Admin/admin/message_c.aspx/save_message", new { message = "second", user_name = to });

@@ -17,8 +17,10 @@ public class CourseTests
     public void Course_progress_stores_count1()
     {
         var user = Requested();
+        var (site, _) = user.LogIn();
 
-        new Site().Call("jobseeker/Course_content/incr_page.aspx/incr_count1", new { user_id = user.Id.ToString(), count1 = "3" });
+        site.Call("jobseeker/Course_content/incr_page.aspx/incr_count1", new { user_id = user.Id.ToString(), count1 = "3" });
+        new Site().Call("jobseeker/Course_content/incr_page.aspx/incr_count1", new { user_id = user.Id.ToString(), count1 = "9" });
 
         Assert.Equal(3m, Db.Query<decimal>("select count1 from cyber_basic where user_id=@Id", user).Single());
     }
@@ -79,7 +81,7 @@ public class CourseTests
     {
         var user = Requested();
         Db.Execute("insert into digitalmarketing (user_id, name, email, approved) values (@Id, 'dm', @Email, 0)", user);
-        var admin = new Site();
+        var admin = Site.Admin();
 
         Assert.Contains(admin.Call("Admin/admin/Courses.aspx/get_cyber_security", new { }).EnumerateArray(), r => r.GetProperty("email").GetString() == user.Email);
         Assert.Contains(admin.Call("Admin/admin/Courses.aspx/get_digitalmarket", new { }).EnumerateArray(), r => r.GetProperty("email").GetString() == user.Email);
@@ -89,8 +91,12 @@ public class CourseTests
     public void Approval_stores_the_access_code_encrypted_and_mails_it()
     {
         var user = Requested();
+        var nameless = Requested("");
+        Assert.Equal(HttpStatusCode.InternalServerError, new Site().Post("Admin/admin/Courses.aspx/approve_cyber_basic", new { user_id = user.Id.ToString() }).StatusCode);
+        Assert.Equal(0m, Db.Query<decimal>("select approved from cyber_basic where user_id=@Id", user).Single());
+        Assert.Equal(HttpStatusCode.InternalServerError, Site.Admin().Post("Admin/admin/Courses.aspx/approve_cyber_basic", new { user_id = nameless.Id.ToString() }).StatusCode);
 
-        new Site().Call("Admin/admin/Courses.aspx/approve_cyber_basic", new { user_id = user.Id.ToString() });
+        Site.Admin().Call("Admin/admin/Courses.aspx/approve_cyber_basic", new { user_id = user.Id.ToString() });
 
         var (approved, stored) = Db.Query<(decimal, string)>("select approved, generated_token from cyber_basic where user_id=@Id", user).Single();
         Assert.Equal(1m, approved);
@@ -105,7 +111,7 @@ public class CourseTests
     {
         var user = Requested();
 
-        new Site().Call("Admin/admin/Courses.aspx/disapprove_cyber_basic", new { user_id = user.Id.ToString() });
+        Site.Admin().Call("Admin/admin/Courses.aspx/disapprove_cyber_basic", new { user_id = user.Id.ToString() });
 
         Assert.Equal(2m, Db.Query<decimal>("select approved from cyber_basic where user_id=@Id", user).Single());
         Assert.Contains("Your course request is denied by administrator", Repo.MailTo(user.Email));
@@ -117,6 +123,6 @@ public class CourseTests
         var user = Requested();
         Db.Execute("update cyber_basic set score1='3' where user_id=@Id", user);
 
-        Assert.Equal(75, new Site().Call("Admin/admin/Courses.aspx/get_score", new { user_id = user.Id.ToString() }).GetInt32());
+        Assert.Equal(75, Site.Admin().Call("Admin/admin/Courses.aspx/get_score", new { user_id = user.Id.ToString() }).GetInt32());
     }
 }

@@ -48,6 +48,9 @@ public class ProfileTests
         site.Call(Profile + "sign_work_exp", new { qualification = "PhD", course = "AI", university = "IIT", pyear = "2025", score = "9", user = user.Id.ToString() });
         var first = Db.Query<int>("select id from education where user_id=@Id order by id", user).First();
         site.Call(Profile + "update_education", new { qualification = "B.Sc", course = "Maths", university = "Pune University", pyear = "2019", score = "6.5", user = first.ToString() });
+        var (other, _) = Jobseeker.SignUp().LogIn();
+        Assert.Equal("error", other.Call(Profile + "update_education", new { qualification = "X", course = "X", university = "X", pyear = "2000", score = "1", user = first.ToString() }).GetString());
+        Assert.Equal("error", other.Call(Profile + "sign_work_exp", new { qualification = "X", course = "X", university = "X", pyear = "2000", score = "1", user = user.Id.ToString() }).GetString());
 
         var rows = Db.Query<(string, string, decimal)>("select qualification, university, score from education where user_id=@Id order by id", user);
         Assert.Equal(new[] { ("B.Sc", "Pune University", 6.5m), ("M.Sc", "Delhi University", 8m), ("PhD", "IIT", 9m) }, rows);
@@ -62,6 +65,8 @@ public class ProfileTests
         site.Call(Profile + "add_work_exp", new { Cname = "Globex", des = "Dev", fr = "2022-08-01", too = "2024-01-31", tm = "Web", dis = "sites", rep_to = "CTO", con = "9000000000", user = token });
         var added = Db.Query<int>("select id from work_experience where user_id=@Id and company_name='Globex'", user).Single();
         site.Call(Profile + "update_work_exp", new { Cname = "Globex Ltd", des = "Senior Dev", fr = "2022-08-01", too = "2024-06-30", tm = "Web", dis = "sites", rep_to = "CTO", con = "", user = added.ToString() });
+        var (other, _) = Jobseeker.SignUp().LogIn();
+        Assert.Equal("error", other.Call(Profile + "update_work_exp", new { Cname = "X", des = "X", fr = "2000-01-01", too = "2000-01-02", tm = "X", dis = "X", rep_to = "X", con = "", user = added.ToString() }).GetString());
 
         Assert.Equal(("Senior Dev", new DateTime(2024, 6, 30), 0m), Db.Query<(string, DateTime, decimal)>("select disignation, to_date, contact from work_experience where id=@added", new { added }).Single());
         Assert.Equal(2, Db.Query<int>("select count(*) from work_experience where user_id=@Id", user).Single());
@@ -79,6 +84,9 @@ public class ProfileTests
         form.Add(file, name + ".png", name + ".png");
 
         var response = site.Http.PostAsync("api/FileUpload", form).Result;
+        var notes = new MultipartFormDataContent { { new StringContent("notes"), name + ".txt", name + ".txt" } };
+        Assert.Equal(HttpStatusCode.BadRequest, site.Http.PostAsync("api/FileUpload", notes).Result.StatusCode);
+        Assert.False(File.Exists(Path.Combine(Repo.Root, "src", "upload", name + ".txt")));
         site.Call(Profile + "update_pic", new { img_name = name, data_type = "png", user = token });
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
@@ -108,7 +116,7 @@ public class ProfileTests
     {
         var user = Jobseeker.SignUp();
         var (site, token) = user.LogIn();
-        var admin = new Site();
+        var admin = Site.Admin();
         admin.Call("Admin/admin/message_c.aspx/save_message", new { message = "Your interview is on Monday", user_name = user.Email });
         admin.Call("Admin/admin/message_c.aspx/save_message", new { message = "Not for you", user_name = "someone@example.com" });
 

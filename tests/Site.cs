@@ -16,9 +16,12 @@ public class Site
         BaseAddress = new Uri(Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080/")
     };
 
+    public HttpResponseMessage Post(string pageMethod, object args) =>
+        Http.PostAsync(pageMethod, new StringContent(JsonSerializer.Serialize(args), Encoding.UTF8, "application/json")).Result;
+
     public JsonElement Call(string pageMethod, object args)
     {
-        var response = Http.PostAsync(pageMethod, new StringContent(JsonSerializer.Serialize(args), Encoding.UTF8, "application/json")).Result;
+        var response = Post(pageMethod, args);
         var body = response.Content.ReadAsStringAsync().Result;
         Assert.True(response.IsSuccessStatusCode, pageMethod + ": " + body);
         return JsonDocument.Parse(body).RootElement.GetProperty("d");
@@ -35,6 +38,17 @@ public class Site
 
     public HttpResponseMessage LogIn(string email, string password) =>
         PostBack("login.aspx", ("username", email), ("password", password), ("login_btn", "Log in"));
+
+    public HttpResponseMessage AdminLogIn(string user, string password) =>
+        PostBack("Admin/admin/login.aspx", ("username", user), ("password", password), ("login_btn", "Log in"));
+
+    // A browser in which the admin that the schema seeds logged in, with the password that the README gives.
+    public static Site Admin()
+    {
+        var site = new Site();
+        Assert.Equal(HttpStatusCode.Found, site.AdminLogIn("admin", "Admin@2026").StatusCode);
+        return site;
+    }
 
     public static string Body(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
 }

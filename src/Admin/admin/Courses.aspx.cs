@@ -38,6 +38,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static List<EmploymentExpress_BLL.Dapper.digitalmarketing> get_digitalmarket()
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 conn.Open();
@@ -50,6 +51,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static List<EmploymentExpress_BLL.Dapper.cyber_basic> get_cyber_security()
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 conn.Open();
@@ -61,6 +63,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static void approve_cyber_basic(string user_id)
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             string chars = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
             string data = "";
             byte[] randomBytes = new byte[40];
@@ -103,12 +106,13 @@ namespace DrareVik.Admin.admin
 
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         [System.Web.Services.WebMethod]
         public static void disapprove_cyber_basic(string user_id)
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             EmploymentExpress_BLL.Dapper.cyber_basic result;
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
@@ -137,12 +141,13 @@ namespace DrareVik.Admin.admin
 
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         [System.Web.Services.WebMethod]
         public static int get_score(string user_id)
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 conn.Open();

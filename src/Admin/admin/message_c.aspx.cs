@@ -16,6 +16,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static List<EmploymentExpress_BLL.Dapper.user_msg> get_users()
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 conn.Open();
@@ -27,6 +28,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static List<EmploymentExpress_BLL.Dapper.user_msg> get_all_chat()
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 conn.Open();
@@ -38,6 +40,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static void save_message(string message,string user_name)
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 conn.Open();

@@ -16,6 +16,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static List<EmploymentExpress_BLL.BLL.User_admin>UserDetails()
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 conn.Open();
@@ -36,7 +37,7 @@ namespace DrareVik.Admin.admin
                     user.address = result[i].address.ToString();
                     user.gender = result[i].gender.ToString();
                     user.referred_by = result[i].referred_by.ToString();
-                    user.college_name = res[0].university.ToString();
+                    user.college_name = res.Count > 0 ? res[0].university.ToString() : "";
                     user.id = result[i].id.ToString();
                     obj.Add(user);
                 }
@@ -47,6 +48,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static EmploymentExpress_BLL.Dapper.registerP UserInfo(string user_id)
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 decimal id = Convert.ToDecimal(user_id);
@@ -61,6 +63,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static List<EmploymentExpress_BLL.Dapper.education> Education(string user_id)
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 decimal id = Convert.ToDecimal(user_id);
@@ -74,6 +77,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static List<EmploymentExpress_BLL.Dapper.work_experience> WorkExperience(string user_id)
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 decimal id = Convert.ToDecimal(user_id);
@@ -86,6 +90,7 @@ namespace DrareVik.Admin.admin
         [System.Web.Services.WebMethod]
         public static List<EmploymentExpress_BLL.Dapper.token_table> Get_Token()
         {
+            if (System.Web.HttpContext.Current.Session["admin_name"] == null) throw new UnauthorizedAccessException();
             using (Npgsql.NpgsqlConnection conn = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.AppSettings["dbconnection"]))
             {
                 conn.Open();

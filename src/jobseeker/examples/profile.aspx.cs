@@ -145,10 +145,10 @@ namespace DrareVik.jobseeker.examples
                 decimal scores = Convert.ToDecimal(score);
                 dbcon.Open();
 
-                string query = "UPDATE education SET qualification=@q, course=@c, university=@u, pass_year=@py, score=@sc WHERE id=@ids";
-                int aff_rows = dbcon.Execute(query, new { q = qualification, c = course, u = university, py = passyear, sc = scores, ids = ids });
+                string query = "UPDATE education SET qualification=@q, course=@c, university=@u, pass_year=@py, score=@sc WHERE id=@ids and user_id=(select id from personal_data where session_token=@s)";
+                int aff_rows = dbcon.Execute(query, new { q = qualification, c = course, u = university, py = passyear, sc = scores, ids = ids, s = (string)HttpContext.Current.Session["username"] });
 
-                return "success";
+                return aff_rows == 1 ? "success" : "error";
             }
         }
         [WebMethod]
@@ -161,10 +161,10 @@ namespace DrareVik.jobseeker.examples
                 decimal scores = Convert.ToDecimal(score);
                 dbcon.Open();
 
-                string query = "insert into education (qualification, course, university, pass_year, score, user_id) values(@q, @c, @u, @py, @sc, @user );";
-                int aff_rows = dbcon.Execute(query, new { q = qualification, c = course, u = university, py = passyear, sc = scores, user = ids });
+                string query = "insert into education (qualification, course, university, pass_year, score, user_id) select @q, @c, @u, @py, @sc, @user where @user=(select id from personal_data where session_token=@s);";
+                int aff_rows = dbcon.Execute(query, new { q = qualification, c = course, u = university, py = passyear, sc = scores, user = ids, s = (string)HttpContext.Current.Session["username"] });
 
-                return "success";
+                return aff_rows == 1 ? "success" : "error";
             }
         }
         [WebMethod]
@@ -186,10 +186,10 @@ namespace DrareVik.jobseeker.examples
                 dbcon.Open();
 
                
-                string query = "UPDATE work_experience SET company_name=@c, disignation=@di, from_date=@fd, to_date=@td, team=@t, description=@de, reporting_to=@rt,contact=@co  WHERE id=@ids";
-                int aff_rows = dbcon.Execute(query, new { c= Cname, di= des, fd=Convert.ToDateTime(fr), td = Convert.ToDateTime(too), t=tm,de= dis,rt= rep_to,co= contact, ids = id });
+                string query = "UPDATE work_experience SET company_name=@c, disignation=@di, from_date=@fd, to_date=@td, team=@t, description=@de, reporting_to=@rt,contact=@co  WHERE id=@ids and user_id=(select id from personal_data where session_token=@s)";
+                int aff_rows = dbcon.Execute(query, new { c= Cname, di= des, fd=Convert.ToDateTime(fr), td = Convert.ToDateTime(too), t=tm,de= dis,rt= rep_to,co= contact, ids = id, s = (string)HttpContext.Current.Session["username"] });
 
-                return "success";
+                return aff_rows == 1 ? "success" : "error";
             }
         }
         [WebMethod]
