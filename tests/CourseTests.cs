@@ -94,9 +94,10 @@ public class CourseTests
         var nameless = Requested("");
         Assert.Equal(HttpStatusCode.InternalServerError, new Site().Post("Admin/admin/Courses.aspx/approve_cyber_basic", new { user_id = user.Id.ToString() }).StatusCode);
         Assert.Equal(0m, Db.Query<decimal>("select approved from cyber_basic where user_id=@Id", user).Single());
-        Assert.Equal(HttpStatusCode.InternalServerError, Site.Admin().Post("Admin/admin/Courses.aspx/approve_cyber_basic", new { user_id = nameless.Id.ToString() }).StatusCode);
+        var admin = Site.Admin();
+        Assert.Equal(HttpStatusCode.InternalServerError, admin.Post("Admin/admin/Courses.aspx/approve_cyber_basic", new { user_id = nameless.Id.ToString() }).StatusCode);
 
-        Site.Admin().Call("Admin/admin/Courses.aspx/approve_cyber_basic", new { user_id = user.Id.ToString() });
+        admin.Call("Admin/admin/Courses.aspx/approve_cyber_basic", new { user_id = user.Id.ToString() });
 
         var (approved, stored) = Db.Query<(decimal, string)>("select approved, generated_token from cyber_basic where user_id=@Id", user).Single();
         Assert.Equal(1m, approved);
