@@ -83,12 +83,12 @@ namespace DrareVik
                 var output = connection.Query<registerP>(query1, new { e = username.Text }).Single();
 
                 using (System.Net.Mail.MailMessage mm = new System.Net.Mail.MailMessage("info@sender.example", output.email))
+                using (SmtpClient smtp = new SmtpClient())
                 {
                     mm.Subject = "Welcome to LanriTo";
                     string message = "Hi " + output.fullname[0].ToString().ToUpper() + output.fullname.Substring(1) + "<br/>Your remote password : " + finalString + "<br/>You can change your password after login.<br/><br/>Regards <br/>Team LanriTo";
                     mm.Body = message;
                     mm.IsBodyHtml = true;
-                    SmtpClient smtp = new SmtpClient();
                     smtp.EnableSsl = false;
                     NetworkCredential NetworkCred = new NetworkCredential("info@sender.example", "SMTP_PASSWORD_PLACEHOLDER");
                     smtp.Credentials = NetworkCred;

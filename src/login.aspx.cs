@@ -196,12 +196,12 @@ namespace DrareVik
                                 try
                                 {
                                     using (System.Net.Mail.MailMessage mm = new System.Net.Mail.MailMessage("info@sender.example", output.email))
+                                    using (SmtpClient smtp = new SmtpClient())
                                     {
                                         mm.Subject = "Remote Password";
                                         string message = "Hi " + output.fullname[0].ToString().ToUpper() + output.fullname.Substring(1) + "<br/>Your remote password : " + finalString + "<br/>You can change your password after login.<br/><br/>Regards <br/>Team LanriTo";
                                         mm.Body = message;
                                         mm.IsBodyHtml = true;
-                                        SmtpClient smtp = new SmtpClient();
                                         smtp.EnableSsl = false;
                                         NetworkCredential NetworkCred = new NetworkCredential("info@sender.example", "SMTP_PASSWORD_PLACEHOLDER");
                                         smtp.Credentials = NetworkCred;

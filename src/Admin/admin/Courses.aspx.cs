@@ -91,12 +91,12 @@ namespace DrareVik.Admin.admin
             try
             {
                 using (System.Net.Mail.MailMessage mm = new System.Net.Mail.MailMessage("info@courses.example", result.email))
+                using (System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient())
                 {
                     mm.Subject = "Welcome to Employment Express: Cyber Security - Basics";
                     string body = "Hi " + (result.name[0].ToString().ToUpper() + result.name.Substring(1)) + "<br/>The code to access the content of Cyber Security - Basics : " + data + "<br/><br/>Regards <br/>Team Employment Express";
                     mm.Body = body;
                     mm.IsBodyHtml = true;
-                    System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
                     smtp.EnableSsl = false;
                     System.Net.NetworkCredential NetworkCred = new System.Net.NetworkCredential();
                     NetworkCred.UserName = "info@courses.example";
@@ -126,12 +126,12 @@ namespace DrareVik.Admin.admin
             try
             {
                 using (System.Net.Mail.MailMessage mm = new System.Net.Mail.MailMessage("info@courses.example", result.email))
+                using (System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient())
                 {
                     mm.Subject = "Welcome to Employment Express: Cyber Security - Basics";
                     string body = "Hi " + (result.name[0].ToString().ToUpper() + result.name.Substring(1)) + "<br/>Your course request is denied by administrator. Please contact to our administrator<br/> (+91) 5550100000 <br/><br/>Regards <br/>Team Employment Express";
                     mm.Body = body;
                     mm.IsBodyHtml = true;
-                    System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
                     smtp.EnableSsl = false;
                     System.Net.NetworkCredential NetworkCred = new System.Net.NetworkCredential();
                     NetworkCred.UserName = "info@courses.example";
