@@ -10,11 +10,11 @@ namespace DrareVik.jobseeker.Controllers
          [HttpPostAttribute]
         public String uploadFiles()
         {
-            HttpFileCollection httpRequest = HttpContext.Current.Request.Files;
-            HttpPostedFile f = httpRequest[0];
-            string fielName = "~/upload/" + Path.GetFileName(httpRequest.AllKeys[0]);
-            if (Array.IndexOf(new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp" }, Path.GetExtension(fielName).ToLowerInvariant()) < 0) throw new HttpResponseException(System.Net.HttpStatusCode.BadRequest);
-            f.SaveAs(HttpContext.Current.Server.MapPath(fielName));
+            HttpFileCollection files = HttpContext.Current.Request.Files;
+            HttpPostedFile file = files[0];
+            string fileName = "~/upload/" + Path.GetFileName(files.AllKeys[0]);
+            if (Array.IndexOf(new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp" }, Path.GetExtension(fileName).ToLowerInvariant()) < 0) throw new HttpResponseException(System.Net.HttpStatusCode.BadRequest);
+            file.SaveAs(HttpContext.Current.Server.MapPath(fileName));
             return "Successfully Updated";
         }
     }
