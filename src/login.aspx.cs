@@ -109,7 +109,7 @@ namespace DrareVik
                                 string finalString = "";
                                 for (int i = 0; i < 10; i++)
                                 {
-                                    var x = NextIndex(62);
+                                    var x = NextIndex(chars.Length);
                                     finalString = finalString + chars[x];
                                 }
 
@@ -177,7 +177,7 @@ namespace DrareVik
                                 string finalString = "";
                                 for (int i = 0; i < 10; i++)
                                 {
-                                    var x = NextIndex(62);
+                                    var x = NextIndex(chars.Length);
                                     finalString = finalString + chars[x];
                                 }
 

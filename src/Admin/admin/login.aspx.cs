@@ -59,7 +59,7 @@ namespace DrareVik.Admin.admin
                         }
                         for (int i = 0; i < 10; i++)
                         {
-                            var index = (int)(BitConverter.ToUInt32(randomBytes, i * 4) % 62);
+                            var index = (int)(BitConverter.ToUInt32(randomBytes, i * 4) % chars.Length);
                             data += chars[index];
                         }
 
