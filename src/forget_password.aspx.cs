@@ -60,7 +60,7 @@ namespace DrareVik
         {
             using (NpgsqlConnection connection = new NpgsqlConnection(ConfigurationManager.AppSettings["dbconnection"]))
             {
-                forget_password login = new forget_password();
+                forget_password page = new forget_password();
                 connection.Open();
                 string chars = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
                 string finalString = "";
@@ -73,7 +73,7 @@ namespace DrareVik
                 var query = "update personal_data set password=@p where email=@e";
                 var add = connection.Execute(query, new
                 {
-                    p = login.encrypt(finalString),
+                    p = page.encrypt(finalString),
                     e = username.Text
                 });
                 if (add == 0) { Response.Write("<script>alert('Enter correct Username!');</script>"); return; }

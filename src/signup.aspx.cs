@@ -47,8 +47,8 @@ namespace DrareVik
             {
                 decimal p1 = System.Convert.ToDecimal(phone);
                 connection.Open();
-                sign_frm log = new sign_frm();
-                string decrypt = log.encrypt(password);
+                sign_frm page = new sign_frm();
+                string encrypted = page.encrypt(password);
                 try
                 {
                     string status = "active";
@@ -58,7 +58,7 @@ namespace DrareVik
                     {
                         f = fullname,
                         e=email,
-                        pass = decrypt,
+                        pass = encrypted,
                         pno = p1,
                         add=address,
                         g=gender,

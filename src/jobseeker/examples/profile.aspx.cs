@@ -21,7 +21,7 @@ namespace DrareVik.jobseeker.examples
         public static registerP profile_info(string user_email)
         {
             registerP reg = new registerP();
-            object email = HttpContext.Current.Session["username"];
+            object token = HttpContext.Current.Session["username"];
             try
             {
                 using (NpgsqlConnection dbcon = new NpgsqlConnection(ConfigurationManager.AppSettings["dbconnection"]))
@@ -29,7 +29,7 @@ namespace DrareVik.jobseeker.examples
                     dbcon.Open();
 
                     string query = "select * from personal_data where session_token=@s;";
-                    var result = dbcon.Query<registerP>(query, new { s = email.ToString() }).Single();
+                    var result = dbcon.Query<registerP>(query, new { s = token.ToString() }).Single();
                     string update_status = "update personal_data set login_counter=@l,status=@s where email=@user;";
                     int aff_rows1 = dbcon.Execute(update_status, new { l = Convert.ToDecimal(0), s = "active", user = result.email.ToString() });
 
@@ -276,9 +276,9 @@ namespace DrareVik.jobseeker.examples
                 string query0 = "select id from personal_data where session_token=@s";
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
-                string get_jb = "select skill from personal_data where id=@ids";
-                var result_jb = dbcon.Query<registerP>(get_jb, new { ids = Convert.ToInt32(result0.id) }).Single();
-                return result_jb;
+                string get_sk = "select skill from personal_data where id=@ids";
+                var result_sk = dbcon.Query<registerP>(get_sk, new { ids = Convert.ToInt32(result0.id) }).Single();
+                return result_sk;
             }
         }
 
@@ -293,8 +293,8 @@ namespace DrareVik.jobseeker.examples
                 string query0 = "select id from personal_data where session_token=@s";
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
-                string update_jb = "update personal_data set skill=@s where id=@ids";
-                int aff_rows1 = dbcon.Execute(update_jb, new { s = sk, ids = Convert.ToInt32(result0.id) });
+                string update_sk = "update personal_data set skill=@s where id=@ids";
+                int aff_rows1 = dbcon.Execute(update_sk, new { s = sk, ids = Convert.ToInt32(result0.id) });
                 return "Update Successfully!!!";
             }
         }
@@ -308,9 +308,9 @@ namespace DrareVik.jobseeker.examples
                 string query0 = "select id from personal_data where session_token=@s";
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
-                string get_jb = "select domain from personal_data where id=@ids";
-                var result_jb = dbcon.Query<registerP>(get_jb, new { ids = Convert.ToInt32(result0.id) }).Single();
-                return result_jb;
+                string get_dom = "select domain from personal_data where id=@ids";
+                var result_dom = dbcon.Query<registerP>(get_dom, new { ids = Convert.ToInt32(result0.id) }).Single();
+                return result_dom;
             }
         }
 
@@ -325,8 +325,8 @@ namespace DrareVik.jobseeker.examples
                 string query0 = "select id from personal_data where session_token=@s";
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
-                string update_jb = "update personal_data set domain=@d where id=@ids";
-                int aff_rows1 = dbcon.Execute(update_jb, new { d = d, ids = Convert.ToInt32(result0.id) });
+                string update_dom = "update personal_data set domain=@d where id=@ids";
+                int aff_rows1 = dbcon.Execute(update_dom, new { d = d, ids = Convert.ToInt32(result0.id) });
                 return "Update Successfully!!!";
             }
         }
