@@ -156,7 +156,7 @@ namespace DrareVik.Admin.admin
                 string sqlQueryT = "select score1 from cyber_basic where user_id=@user";
                 var res = Dapper.SqlMapper.Query<EmploymentExpress_BLL.Dapper.cyber_basic>(conn, sqlQueryT, new { user = Convert.ToDecimal(user_id) }).Single();
 
-                return Convert.ToInt32(Convert.ToInt32(res.score1) * 100 / result.Count);
+                return Convert.ToInt32(res.score1) * 100 / result.Count;
             }
         }
     }

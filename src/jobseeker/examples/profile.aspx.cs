@@ -53,7 +53,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user_id }).Single();
 
                 string query = "select * from education where user_id=@ids;";
-               var result = dbcon.Query<education>(query, new { ids =Convert.ToInt32(result0.id) });
+               var result = dbcon.Query<education>(query, new { ids = result0.id });
                 return result.ToList();
             }
 
@@ -68,7 +68,7 @@ namespace DrareVik.jobseeker.examples
                 string query0 = "select id from personal_data where session_token=@s";
                 var result0 = dbcon.Query<registerP>(query0, new { s = user_id }).Single();
                 string query = "select * from work_experience where user_id=@ids;";
-                var result = dbcon.Query<work_experience>(query, new { ids = Convert.ToInt32(result0.id) });
+                var result = dbcon.Query<work_experience>(query, new { ids = result0.id });
                 return result.ToList();
             }
 
@@ -130,7 +130,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user}).Single();
                
                 string query = "insert into education (qualification, course, university, pass_year, score, user_id) values(@q, @c, @u, @py, @sc, @user );";
-                int aff_rows = dbcon.Execute(query, new { q = qualification, c = course, u = university, py = passyear, sc = scores, user = Convert.ToInt32(result0.id) });
+                int aff_rows = dbcon.Execute(query, new { q = qualification, c = course, u = university, py = passyear, sc = scores, user = result0.id });
 
                 return "success";
             }
@@ -211,7 +211,7 @@ namespace DrareVik.jobseeker.examples
                 string query0 = "select id from personal_data where session_token=@s";
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
                 string query = "insert into work_experience (company_name, disignation, from_date, to_date, team, description, reporting_to, contact, user_id) values(@c, @di, @fd, @td, @t, @de, @rt, @co, @us );";
-                int aff_rows = dbcon.Execute(query, new { c = Cname, di = des, fd = Convert.ToDateTime(fr), td = Convert.ToDateTime(too),t = tm, de = dis, rt = rep_to, co = contact, us = Convert.ToInt32(result0.id) });
+                int aff_rows = dbcon.Execute(query, new { c = Cname, di = des, fd = Convert.ToDateTime(fr), td = Convert.ToDateTime(too),t = tm, de = dis, rt = rep_to, co = contact, us = result0.id });
 
                 return "success";
             }
@@ -244,7 +244,7 @@ namespace DrareVik.jobseeker.examples
                 string query0 = "select id from personal_data where session_token=@s";
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
                 string get_jb = "select job_a from personal_data where id=@ids";
-                var result_jb = dbcon.Query<registerP>(get_jb, new { ids = Convert.ToInt32(result0.id) }).Single();
+                var result_jb = dbcon.Query<registerP>(get_jb, new { ids = result0.id }).Single();
                 return result_jb;
             }
         }
@@ -261,7 +261,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
                 string update_jb = "update personal_data set job_a=@job where id=@ids";
-                int aff_rows1 = dbcon.Execute(update_jb, new {job = jb, ids = Convert.ToInt32(result0.id) });
+                int aff_rows1 = dbcon.Execute(update_jb, new {job = jb, ids = result0.id });
                 return "Update Successfully!!!";
             }
         }
@@ -277,7 +277,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
                 string get_sk = "select skill from personal_data where id=@ids";
-                var result_sk = dbcon.Query<registerP>(get_sk, new { ids = Convert.ToInt32(result0.id) }).Single();
+                var result_sk = dbcon.Query<registerP>(get_sk, new { ids = result0.id }).Single();
                 return result_sk;
             }
         }
@@ -294,7 +294,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
                 string update_sk = "update personal_data set skill=@s where id=@ids";
-                int aff_rows1 = dbcon.Execute(update_sk, new { s = sk, ids = Convert.ToInt32(result0.id) });
+                int aff_rows1 = dbcon.Execute(update_sk, new { s = sk, ids = result0.id });
                 return "Update Successfully!!!";
             }
         }
@@ -309,7 +309,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
                 string get_dom = "select domain from personal_data where id=@ids";
-                var result_dom = dbcon.Query<registerP>(get_dom, new { ids = Convert.ToInt32(result0.id) }).Single();
+                var result_dom = dbcon.Query<registerP>(get_dom, new { ids = result0.id }).Single();
                 return result_dom;
             }
         }
@@ -326,7 +326,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
                 string update_dom = "update personal_data set domain=@d where id=@ids";
-                int aff_rows1 = dbcon.Execute(update_dom, new { d = d, ids = Convert.ToInt32(result0.id) });
+                int aff_rows1 = dbcon.Execute(update_dom, new { d = d, ids = result0.id });
                 return "Update Successfully!!!";
             }
         }
