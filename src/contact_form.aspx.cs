@@ -25,7 +25,7 @@ namespace DrareVik
                 if (!phone.Equals("")){ p = System.Convert.ToDecimal(phone);}
                 connection.Open();
                 var query = "insert into enquiry_table(name, email, phone_no, message) values(@n, @e, @p, @m);";
-                var add = connection.Execute(query, new
+                connection.Execute(query, new
                 {
                     n = name,
                     e = email,

@@ -126,7 +126,7 @@ namespace DrareVik
                                 DateTime ft = DateTime.Now;
 
                                 var qry = "update personal_data set session_token=@s where email=@us";
-                                var add = connection.Execute(qry, new
+                                connection.Execute(qry, new
                                 {
                                     s = finalString,
                                     us = username.Text
@@ -137,7 +137,7 @@ namespace DrareVik
                                 TimeSpan audit = ft - jt;
 
                                 var query1 = "insert into token_table(fullname,email,token_type,initial_time,processing_time) values(@f,@e,@t,@i,@p);";
-                                var add1 = connection.Execute(query1, new
+                                connection.Execute(query1, new
                                 {
                                     f = output.fullname,
                                     e = output.email,
@@ -158,7 +158,7 @@ namespace DrareVik
                         if (lc < 3)
                         {
                             var query2 = "update personal_data set login_counter=@c where email=@user";
-                            var add = connection.Execute(query2, new
+                            connection.Execute(query2, new
                             {
                                 c = lc,
                                 user = username.Text
@@ -182,7 +182,7 @@ namespace DrareVik
                                 }
 
                                 var q = "update personal_data set login_counter=@c,status=@st,password=@p where email=@user";
-                                var add = connection.Execute(q, new
+                                connection.Execute(q, new
                                 {
                                     c = lc,
                                     st = "block",

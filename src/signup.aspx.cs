@@ -54,7 +54,7 @@ namespace DrareVik
                     string status = "active";
 
                     var query = "insert into personal_data (fullname,email,password,phone,address,gender,dob,referred_by,login_counter,status) values(@f, @e, @pass, @pno, @add, @g, @dob, @ref_by, @lc, @st );";
-                    var add = connection.Execute(query, new
+                    connection.Execute(query, new
                     {
                         f = fullname,
                         e=email,
@@ -93,7 +93,7 @@ namespace DrareVik
                 decimal sc = System.Convert.ToDecimal(score);
                 connection.Open();
                 var query = "insert into education (qualification, course, university, pass_year, score, user_id) values(@q, @c, @u, @py, @sc, @user );";
-                var add = connection.Execute(query, new
+                connection.Execute(query, new
                 {
                     q = qualification,
                     c = course,
@@ -118,7 +118,7 @@ namespace DrareVik
                 if (contact != "") { cont = System.Convert.ToDecimal(contact); }
                 connection.Open();
                 var query = "insert into work_experience (company_name, disignation, from_date, to_date, team, description, reporting_to, contact, user_id) values(@c, @desig, @f, @t, @team, @descrip, @report, @contact, @us);";
-                var add = connection.Execute(query, new
+                connection.Execute(query, new
                 {
                     c = company,
                     desig = designation,
@@ -149,7 +149,7 @@ namespace DrareVik
                     string[] sk = skills.Split(',');
                     connection.Open();
                     var query = "update personal_data set job_a=@job_a, domain=@dom, skill=@sk where id=@uid";
-                    var add = connection.Execute(query, new
+                    connection.Execute(query, new
                     {
                         job_a = cat1,
                         dom = dom,

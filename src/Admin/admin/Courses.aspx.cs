@@ -83,7 +83,7 @@ namespace DrareVik.Admin.admin
                 Courses obj = new Courses();
                 conn.Open();
                 string sqlQuery = "update cyber_basic set approved=@app, generated_token=@tok where user_id=@user";
-                var c = Dapper.SqlMapper.Execute(conn, sqlQuery, new { app = Convert.ToDecimal(1), tok = obj.encrypt(data), user = Convert.ToDecimal(user_id) });
+                Dapper.SqlMapper.Execute(conn, sqlQuery, new { app = Convert.ToDecimal(1), tok = obj.encrypt(data), user = Convert.ToDecimal(user_id) });
 
                 string sqlQueryT = "select * from cyber_basic where user_id=@user";
                 result = Dapper.SqlMapper.Query<EmploymentExpress_BLL.Dapper.cyber_basic>(conn, sqlQueryT, new { user = Convert.ToDecimal(user_id) }).Single();
@@ -118,7 +118,7 @@ namespace DrareVik.Admin.admin
             {
                 conn.Open();
                 string sqlQuery = "update cyber_basic set approved=@app where user_id=@user";
-                var c = Dapper.SqlMapper.Execute(conn, sqlQuery, new { app = Convert.ToDecimal(2), user = Convert.ToDecimal(user_id) });
+                Dapper.SqlMapper.Execute(conn, sqlQuery, new { app = Convert.ToDecimal(2), user = Convert.ToDecimal(user_id) });
 
                 string sqlQueryT = "select * from cyber_basic where user_id=@user";
                 result = Dapper.SqlMapper.Query<EmploymentExpress_BLL.Dapper.cyber_basic>(conn, sqlQueryT, new { user = Convert.ToDecimal(user_id) }).Single();

@@ -64,7 +64,7 @@ namespace DrareVik.Admin.admin
                         }
 
                         string sqlQuerys = "update admin_table set session_token=@s where username=@u";
-                        var res = Dapper.SqlMapper.Execute(conn, sqlQuerys, new { s = data, u = username.Text });
+                        Dapper.SqlMapper.Execute(conn, sqlQuerys, new { s = data, u = username.Text });
 
                         Session["admin_name"] = data;
 

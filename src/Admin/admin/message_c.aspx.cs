@@ -45,7 +45,7 @@ namespace DrareVik.Admin.admin
             {
                 conn.Open();
                 string sqlQuery = "insert into chat_table (msg_from,msg_to,message,msg_time,seen) values(@f, @t, @m, @ti, @s );";
-                var c = Dapper.SqlMapper.Execute(conn, sqlQuery, new { f = "admin", t = user_name, m = message, ti = DateTime.Now, s = Convert.ToDecimal(0) });
+                Dapper.SqlMapper.Execute(conn, sqlQuery, new { f = "admin", t = user_name, m = message, ti = DateTime.Now, s = Convert.ToDecimal(0) });
             }
         }
     }

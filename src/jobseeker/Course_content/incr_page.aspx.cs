@@ -21,7 +21,7 @@ namespace DrareVik.jobseeker.Course_content
                 dbcon.Open();
 
                 string query0 = "update cyber_basic set count1=@cou where user_id=@user and user_id=(select id from personal_data where session_token=@s);";
-                int aff_rows0 = dbcon.Execute(query0, new { cou = Convert.ToDecimal(count1), user = Convert.ToDecimal(user_id), s = (string)HttpContext.Current.Session["username"] });
+                dbcon.Execute(query0, new { cou = Convert.ToDecimal(count1), user = Convert.ToDecimal(user_id), s = (string)HttpContext.Current.Session["username"] });
             }
         }
     }

@@ -43,7 +43,7 @@ namespace DrareVik.jobseeker.Course_content
                 var result5 = dbcon.Query<EmploymentExpress_BLL.Dapper.registerP>(query5, new { s = user_id }).Single();
 
                 string query4 = "update cyber_basic set score1=@sc,done_on=@d where user_id=@us";
-                int result4 = dbcon.Execute(query4, new { sc = correct,d = DateTime.Now,us = Convert.ToDecimal(result5.id) });
+                dbcon.Execute(query4, new { sc = correct,d = DateTime.Now,us = Convert.ToDecimal(result5.id) });
             }
         }
     }

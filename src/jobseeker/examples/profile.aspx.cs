@@ -31,7 +31,7 @@ namespace DrareVik.jobseeker.examples
                     string query = "select * from personal_data where session_token=@s;";
                     var result = dbcon.Query<registerP>(query, new { s = token.ToString() }).Single();
                     string update_status = "update personal_data set login_counter=@l,status=@s where email=@user;";
-                    int aff_rows1 = dbcon.Execute(update_status, new { l = Convert.ToDecimal(0), s = "active", user = result.email.ToString() });
+                    dbcon.Execute(update_status, new { l = Convert.ToDecimal(0), s = "active", user = result.email.ToString() });
 
                     return result;
                 }
@@ -83,7 +83,7 @@ namespace DrareVik.jobseeker.examples
                 dbcon.Open();
 
                 string query = "UPDATE personal_data SET fullname=@f, dob=@dob, gender=@g, referred_by=@r WHERE session_token=@ids";
-                int aff_rows = dbcon.Execute(query, new { f = fullname, dob = dobs, g = gender, r = referred, ids = user });
+                dbcon.Execute(query, new { f = fullname, dob = dobs, g = gender, r = referred, ids = user });
 
                 return "success";
             }
@@ -113,7 +113,7 @@ namespace DrareVik.jobseeker.examples
                 dbcon.Open();
 
                 string query = "UPDATE personal_data SET address=@a, phone=@p, alternate_no=@alt, whatsapp_no=@wht WHERE session_token=@ids";
-                int aff_rows = dbcon.Execute(query, new { a = address, p = mobile, alt = alt, ids = user, wht = whatsapp });
+                dbcon.Execute(query, new { a = address, p = mobile, alt = alt, ids = user, wht = whatsapp });
 
                 return "success";
             }
@@ -130,7 +130,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user}).Single();
                
                 string query = "insert into education (qualification, course, university, pass_year, score, user_id) values(@q, @c, @u, @py, @sc, @user );";
-                int aff_rows = dbcon.Execute(query, new { q = qualification, c = course, u = university, py = passyear, sc = scores, user = result0.id });
+                dbcon.Execute(query, new { q = qualification, c = course, u = university, py = passyear, sc = scores, user = result0.id });
 
                 return "success";
             }
@@ -211,7 +211,7 @@ namespace DrareVik.jobseeker.examples
                 string query0 = "select id from personal_data where session_token=@s";
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
                 string query = "insert into work_experience (company_name, disignation, from_date, to_date, team, description, reporting_to, contact, user_id) values(@c, @di, @fd, @td, @t, @de, @rt, @co, @us );";
-                int aff_rows = dbcon.Execute(query, new { c = Cname, di = des, fd = Convert.ToDateTime(fr), td = Convert.ToDateTime(too),t = tm, de = dis, rt = rep_to, co = contact, us = result0.id });
+                dbcon.Execute(query, new { c = Cname, di = des, fd = Convert.ToDateTime(fr), td = Convert.ToDateTime(too),t = tm, de = dis, rt = rep_to, co = contact, us = result0.id });
 
                 return "success";
             }
@@ -226,7 +226,7 @@ namespace DrareVik.jobseeker.examples
 
                
                 string query = "UPDATE personal_data SET profile_pic=@pic WHERE session_token=@ids";
-                int aff_rows = dbcon.Execute(query, new { pic = img_name + "." + data_type, ids = user });
+                dbcon.Execute(query, new { pic = img_name + "." + data_type, ids = user });
 
                 return "success";
             }
@@ -261,7 +261,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
                 string update_jb = "update personal_data set job_a=@job where id=@ids";
-                int aff_rows1 = dbcon.Execute(update_jb, new {job = jb, ids = result0.id });
+                dbcon.Execute(update_jb, new {job = jb, ids = result0.id });
                 return "Update Successfully!!!";
             }
         }
@@ -294,7 +294,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
                 string update_sk = "update personal_data set skill=@s where id=@ids";
-                int aff_rows1 = dbcon.Execute(update_sk, new { s = sk, ids = result0.id });
+                dbcon.Execute(update_sk, new { s = sk, ids = result0.id });
                 return "Update Successfully!!!";
             }
         }
@@ -326,7 +326,7 @@ namespace DrareVik.jobseeker.examples
                 var result0 = dbcon.Query<registerP>(query0, new { s = user }).Single();
 
                 string update_dom = "update personal_data set domain=@d where id=@ids";
-                int aff_rows1 = dbcon.Execute(update_dom, new { d = d, ids = result0.id });
+                dbcon.Execute(update_dom, new { d = d, ids = result0.id });
                 return "Update Successfully!!!";
             }
         }
