@@ -6,6 +6,9 @@ using System.Xml.Linq;
 using Dapper;
 using Npgsql;
 
+// The seeded admin has one session token at a time, and several tests log it in: they run one by one.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DrareVik.Tests;
 
 // One browser on the running site: its cookies, its postbacks and its scripts' page-method calls.
